@@ -62,7 +62,7 @@ namespace KdsSetting.Tests
 
         public List<string> Items(string list)
         {
-            return fields.Where(f => f.Name.StartsWith(list + "$")).Select(f => f.Value).ToList();
+            return fields.Where(f => f.Name.StartsWith(list + "$")).OrderBy(f => int.Parse(f.Name.Substring(list.Length + 1))).Select(f => f.Value).ToList();
         }
 
         public string Selected(string name, int index = 0)
