@@ -783,13 +783,13 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             divImportExport.Visible = false;
         }
 
+        html = genKDSProductSettingWithGroupTable(rsShop, rsKDS, rsPrinter, rsGroup, rs, lang, page, shopName, step);
         if (isExport)
         {
             util.exportToExcel(html.ToString(), fileName);
         }
         else
         {
-            html = genKDSProductSettingWithGroupTable(rsShop, rsKDS, rsPrinter, rsGroup, rs, lang, page, shopName, step);
             showReport.InnerHtml = html.ToString();
         }
     }
@@ -810,13 +810,13 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             divImportExport.Visible = false;
         }
 
+        html = genKDSProductSettingWithDeptTable(rsShop, rsKDS, rsPrinter, rsDept, rs, lang, page, shopName, step);
         if (isExport)
         {
             util.exportToExcel(html.ToString(), fileName);
         }
         else
         {
-            html = genKDSProductSettingWithDeptTable(rsShop, rsKDS, rsPrinter, rsDept, rs, lang, page, shopName, step);
             showReport.InnerHtml = html.ToString();
         }
     }
@@ -837,13 +837,13 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             divImportExport.Visible = false;
         }
 
+        html = genKDSProductSettingTable(rsShop, rsKDS, rsPrinter, rsProduct, rs, lang, page, shopName, step);
         if (isExport)
         {
             util.exportToExcel(html.ToString(), fileName);
         }
         else
         {
-            html = genKDSProductSettingTable(rsShop, rsKDS, rsPrinter, rsProduct, rs, lang, page, shopName, step);
             showReport.InnerHtml = html.ToString();
         }
     }
