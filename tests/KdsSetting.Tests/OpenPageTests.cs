@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace KdsSetting.Tests
@@ -55,8 +56,8 @@ namespace KdsSetting.Tests
         static List<string> Options(string html, string select)
         {
             var values = new List<string>();
-            string list = System.Text.RegularExpressions.Regex.Match(html, "<select name=\"" + select + "\"[^>]*>(.*?)</select>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
-            foreach (System.Text.RegularExpressions.Match option in System.Text.RegularExpressions.Regex.Matches(list, "value=\"([^\"]*)\""))
+            string list = Regex.Match(html, "<select name=\"" + select + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
+            foreach (Match option in Regex.Matches(list, "value=\"([^\"]*)\""))
                 values.Add(option.Groups[1].Value);
             return values;
         }
