@@ -24,9 +24,9 @@ namespace KdsSetting.Tests
         public string Html { get; private set; }
         public HttpResponseMessage Response { get; private set; }
 
-        public Browser(string query = "")
+        public Browser()
         {
-            Open(query);
+            Open();
         }
 
         public void Open(string query = "")
@@ -60,9 +60,9 @@ namespace KdsSetting.Tests
             Post(fields.Single(f => f.Name == button));
         }
 
-        public List<string> Items(string list)
+        public List<string> Items(string list, bool tickedOnly = false)
         {
-            return fields.Where(f => f.Name.StartsWith(list + "$")).OrderBy(f => int.Parse(f.Name.Substring(list.Length + 1))).Select(f => f.Value).ToList();
+            return fields.Where(f => f.Name.StartsWith(list + "$") && (f.On || !tickedOnly)).OrderBy(f => int.Parse(f.Name.Substring(list.Length + 1))).Select(f => f.Value).ToList();
         }
 
         public string Selected(string name, int index = 0)

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 namespace KdsSetting.Tests
@@ -74,7 +73,7 @@ namespace KdsSetting.Tests
             Assert.Contains("<td align='center' valign='top'>151</td>", page.Html);
             Assert.Equal(14, page.Html.Split("name='hdRowID'").Length - 1);
             Assert.Equal("6", page.Selected("ddListStep"));
-            Assert.Equal(products, page.Items("chkListProduct").Where(product => page.Html.Contains($"checked=\"checked\" value=\"{product}\"")));
+            Assert.Equal(products, page.Items("chkListProduct", tickedOnly: true));
         }
 
         [Fact]
