@@ -26,15 +26,18 @@ namespace KdsSetting.Tests
             Assert.DoesNotContain("HeadOrBranch", page.Html);
         }
 
-        [Fact]
-        public void ListsTheFirstShopsFiltersAndTheStepAboveTheSavedOnes()
+        // With all 10 steps saved, there is no step above them: the list keeps 10.
+        [Theory]
+        [InlineData(3, "4")]
+        [InlineData(10, "10")]
+        public void ListsTheFirstShopsFiltersAndTheStepAboveTheSavedOnes(int savedStep, string selectedStep)
         {
-            Db.Query("INSERT INTO kds_productsetting (ProductID, ProductLevelID, KDSStep, KDSID) VALUES (1, 1, 3, 1), (1, 1, 99, 0);");
+            Db.Query($"INSERT INTO kds_productsetting (ProductID, ProductLevelID, KDSStep, KDSID) VALUES (1, 1, {savedStep}, 1), (1, 1, 99, 0);");
 
             var page = new Browser();
 
             Assert.Equal(new[] { "1", "2", "4", "6", "8", "10" }, Options(page.Html, "ddListStep"));
-            Assert.Equal("4", page.Selected("ddListStep"));
+            Assert.Equal(selectedStep, page.Selected("ddListStep"));
             Assert.Equal("2", page.Selected("radioUpdateType"));
             Assert.Equal(new[] { "1", "2" }, page.Items("chkListGroup"));
             Assert.Equal(new[] { "1", "2", "3" }, page.Items("chkListCategory"));

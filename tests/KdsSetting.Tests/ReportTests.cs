@@ -23,7 +23,7 @@ namespace KdsSetting.Tests
             page.Click("btnReport");
         }
 
-        // Product 1 is in group 1 and dept 1; each view's first row shows its setting.
+        // Product 1 is in group 1 and dept 1; each view's first row shows its setting, and names show as they are stored.
         [Theory]
         [InlineData("0", "chkListGroup", "1", "2")]
         [InlineData("1", "chkListCategory", "1", "3")]
@@ -31,7 +31,11 @@ namespace KdsSetting.Tests
         public void ViewShowsARowForEachTickedItemWithItsSavedSetting(string type, string list, string first, string second)
         {
             Db.Query("INSERT INTO kds_productsetting (ProductID, ProductLevelID, KDSStep, PrinterID, DelayMinute, WarningTime, CriticalTime, KDSID) VALUES"
-                + " (1, 1, 2, 1, 5, 10, 15, 2), (1, 1, 100, 2, 0, 10, 15, 1);");
+                + " (1, 1, 2, 1, 5, 10, 15, 2), (1, 1, 100, 2, 0, 10, 15, 1);"
+                + " UPDATE productgroup SET ProductGroupName = 'Tea <L>' WHERE ProductGroupID = 1; UPDATE productdept SET ProductDeptName = 'Tea <L>' WHERE ProductDeptID = 1;"
+                + " UPDATE products SET ProductName = 'Tea <L>' WHERE ProductID = 1; UPDATE productlevel SET ProductLevelName = 'Siam <L>';"
+                + " UPDATE printers SET PrinterName = 'Bar <L>'; UPDATE computername SET ComputerName = 'KDS <L>';");
+            page.Open();
             page.Set("ddListStep", "4");
 
             View(type, list, first, second);
@@ -44,6 +48,8 @@ namespace KdsSetting.Tests
             Assert.Equal(("0", "2", "1"), (page.Selected("kds_1"), page.Selected("kds_2"), page.Selected("printer_2")));
             Assert.Equal(("1", "2"), (page.Selected("kds_summary"), page.Selected("printer_summary")));
             Assert.Equal(("", "0"), (page.Selected("txtDelay", 1), page.Selected("kds_2", 1)));
+            Assert.Contains("<td align='left' valign='top'>Tea &lt;L&gt;</td>", page.Html);
+            Assert.DoesNotContain("<L>", page.Html);
         }
 
         [Fact]

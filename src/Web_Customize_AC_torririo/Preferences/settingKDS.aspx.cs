@@ -336,7 +336,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             temp = Convert.ToInt32(ddListStep.Items[i].Value);
 
-            if (maxKDSStep < temp && !isAutoStep)
+            if ((maxKDSStep < temp || i == ddListStep.Items.Count - 1) && !isAutoStep)
             {
                 isAutoStep = true;
                 ddListStep.SelectedValue = ddListStep.Items[i].Value;
@@ -373,6 +373,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
 
             groupCode += rsGroup.Rows[i]["ProductGroupID"].ToString();
+            chkListGroup.Items[i].Text = HttpUtility.HtmlEncode(chkListGroup.Items[i].Text);
         }
 
         if (groupCode != "")
@@ -417,6 +418,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
 
             deptCode += rsDept.Rows[i]["ProductDeptID"].ToString();
+            chkListCategory.Items[i].Text = HttpUtility.HtmlEncode(chkListCategory.Items[i].Text);
         }
 
         if (deptCode != "")
@@ -461,6 +463,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
 
             productCode += rsProduct.Rows[i]["ProductID"].ToString();
+            chkListProduct.Items[i].Text = HttpUtility.HtmlEncode(chkListProduct.Items[i].Text);
         }
 
         Session["ListAllProduct"] = productCode;
@@ -733,6 +736,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         if (productGroupId == "")
         {
             chkListCategory.Items.Clear();
+            chkListProduct.Items.Clear();
         }
         else
         {
@@ -996,7 +1000,10 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                     product_Id += rs.Rows[j]["ProductID"].ToString();
                 }
 
-                sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = "+ productGroupId +" AND ProductID IN(" + product_Id + ");");
+                if (product_Id != "")
+                {
+                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = "+ productGroupId +" AND ProductID IN(" + product_Id + ");");
+                }
             }
             else if (pageUpdateType == "1")
             {
@@ -1012,7 +1019,10 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                     product_Id += rs.Rows[j]["ProductID"].ToString();
                 }
 
-                sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + productGroupId + " AND ProductID IN(" + product_Id + ");");
+                if (product_Id != "")
+                {
+                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + productGroupId + " AND ProductID IN(" + product_Id + ");");
+                }
             }
             else
             {
@@ -2006,12 +2016,12 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
         for (int i = 0; i < rsKDS.Rows.Count; i++)
         {
-            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + rsKDS.Rows[i]["ComputerName"].ToString() + "</option>";
+            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsKDS.Rows[i]["ComputerName"].ToString()) + "</option>";
         }
 
         for (int i = 0; i < rsPrinter.Rows.Count; i++)
         {
-            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + rsPrinter.Rows[i]["PrinterName"].ToString() + "</option>";
+            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsPrinter.Rows[i]["PrinterName"].ToString()) + "</option>";
         }
 
         html.Append("<table>");
@@ -2062,7 +2072,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                 if (i2 >= limit && i2 < limit2)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
-                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + rsShop.Rows[i]["ProductLevelCode"].ToString() + " " + rsShop.Rows[i]["ProductLevelName"].ToString() + "</td>");
+                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
                     html.Append("</tr>");
                 }
 
@@ -2099,8 +2109,8 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("<tr " + rowColor + ">");
                         html.Append("<td align='center' valign='top'>" + ( j + 1 )+ "</td>");
 
-                        html.Append("<td align='left' valign='top'>" + rsGroup.Rows[j]["ProductGroupCode"].ToString() + "</td>");
-                        html.Append("<td align='left' valign='top'>" + rsGroup.Rows[j]["ProductGroupName"].ToString() + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsGroup.Rows[j]["ProductGroupCode"].ToString()) + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsGroup.Rows[j]["ProductGroupName"].ToString()) + "</td>");
 
                         html.Append("<td align='center' valign='top'><input type='text' id='txtDelay' name='txtDelay' style='width:40px;' value='" + delay + "' /><input type='hidden' id='hdRowID' name='hdRowID' value='" + rsShop.Rows[i]["ProductLevelID"].ToString() + "_" + rsGroup.Rows[j]["ProductGroupID"].ToString() + "' /></td>");
 
@@ -2137,7 +2147,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2152,7 +2162,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2205,7 +2215,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                         temp = "selected";
                                     }
 
-                                    html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                    html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                 }
 
                                 html.Append("</select><br />");
@@ -2220,7 +2230,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                         temp = "selected";
                                     }
 
-                                    html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                    html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                 }
 
                                 html.Append("</select><br />");
@@ -2353,12 +2363,12 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
         for (int i = 0; i < rsKDS.Rows.Count; i++)
         {
-            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + rsKDS.Rows[i]["ComputerName"].ToString() + "</option>";
+            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsKDS.Rows[i]["ComputerName"].ToString()) + "</option>";
         }
 
         for (int i = 0; i < rsPrinter.Rows.Count; i++)
         {
-            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + rsPrinter.Rows[i]["PrinterName"].ToString() + "</option>";
+            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsPrinter.Rows[i]["PrinterName"].ToString()) + "</option>";
         }
 
         html.Append("<table>");
@@ -2409,7 +2419,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                 if (i2 >= limit && i2 < limit2)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
-                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + rsShop.Rows[i]["ProductLevelCode"].ToString() + " " + rsShop.Rows[i]["ProductLevelName"].ToString() + "</td>");
+                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
                     html.Append("</tr>");
                 }
 
@@ -2446,8 +2456,8 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("<tr " + rowColor + ">");
                         html.Append("<td align='center' valign='top'>" + (j + 1) + "</td>");
 
-                        html.Append("<td align='left' valign='top'>" + rsDept.Rows[j]["ProductDeptCode"].ToString() + "</td>");
-                        html.Append("<td align='left' valign='top'>" + rsDept.Rows[j]["ProductDeptName"].ToString() + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsDept.Rows[j]["ProductDeptCode"].ToString()) + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsDept.Rows[j]["ProductDeptName"].ToString()) + "</td>");
 
                         html.Append("<td align='center' valign='top'><input type='text' id='txtDelay' name='txtDelay' style='width:40px;' value='" + delay + "' /><input type='hidden' id='hdRowID' name='hdRowID' value='" + rsShop.Rows[i]["ProductLevelID"].ToString() + "_" + rsDept.Rows[j]["ProductDeptID"].ToString() + "' /></td>");
 
@@ -2484,7 +2494,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2499,7 +2509,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2552,7 +2562,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                         temp = "selected";
                                     }
 
-                                    html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                    html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                 }
 
                                 html.Append("</select><br />");
@@ -2567,7 +2577,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                         temp = "selected";
                                     }
 
-                                    html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                    html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                 }
 
                                 html.Append("</select><br />");
@@ -2700,12 +2710,12 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
         for (int i = 0; i < rsKDS.Rows.Count; i++)
         {
-            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + rsKDS.Rows[i]["ComputerName"].ToString() + "</option>";
+            kdsList += "<option value='" + rsKDS.Rows[i]["KDSID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsKDS.Rows[i]["ComputerName"].ToString()) + "</option>";
         }
 
         for (int i = 0; i < rsPrinter.Rows.Count; i++)
         {
-            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + rsPrinter.Rows[i]["PrinterName"].ToString() + "</option>";
+            printerList += "<option value='" + rsPrinter.Rows[i]["PrinterID"].ToString() + "'>" + HttpUtility.HtmlEncode(rsPrinter.Rows[i]["PrinterName"].ToString()) + "</option>";
         }
 
         html.Append("<table>");
@@ -2756,7 +2766,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                 if (i2 >= limit && i2 < limit2)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
-                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + rsShop.Rows[i]["ProductLevelCode"].ToString() + " " + rsShop.Rows[i]["ProductLevelName"].ToString() + "</td>");
+                    html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
                     html.Append("</tr>");
                 }
 
@@ -2793,8 +2803,8 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("<tr " +rowColor + ">");
                         html.Append("<td align='center' valign='top'>" + (j + 1) + "</td>");
 
-                        html.Append("<td align='left' valign='top'>" + rsProduct.Rows[j]["ProductCode"].ToString() + "</td>");
-                        html.Append("<td align='left' valign='top'>" + rsProduct.Rows[j]["ProductName"].ToString() + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsProduct.Rows[j]["ProductCode"].ToString()) + "</td>");
+                        html.Append("<td align='left' valign='top'>" + HttpUtility.HtmlEncode(rsProduct.Rows[j]["ProductName"].ToString()) + "</td>");
 
                         html.Append("<td align='center' valign='top'><input type='text' id='txtDelay' name='txtDelay' style='width:40px;' value='" + delay + "' /><input type='hidden' id='hdRowID' name='hdRowID' value='" + rsShop.Rows[i]["ProductLevelID"].ToString() + "_" + rsProduct.Rows[j]["ProductID"].ToString() + "' /></td>");
 
@@ -2831,7 +2841,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2846,7 +2856,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                                     temp = "selected";
                                                 }
 
-                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                                html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                             }
 
                                             html.Append("</select><br />");
@@ -2901,7 +2911,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                             temp = "selected";
                                         }
 
-                                        html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + rsKDS.Rows[m]["ComputerName"].ToString() + "</option>");
+                                        html.Append("<option value='" + rsKDS.Rows[m]["KDSID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsKDS.Rows[m]["ComputerName"].ToString()) + "</option>");
                                     }
 
                                     html.Append("</select><br />");
@@ -2916,7 +2926,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                                             temp = "selected";
                                         }
 
-                                        html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + rsPrinter.Rows[m]["PrinterName"].ToString() + "</option>");
+                                        html.Append("<option value='" + rsPrinter.Rows[m]["PrinterID"].ToString() + "' " + temp + ">" + HttpUtility.HtmlEncode(rsPrinter.Rows[m]["PrinterName"].ToString()) + "</option>");
                                     }
 
                                     html.Append("</select><br />");
