@@ -858,9 +858,8 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             StringBuilder sql = new StringBuilder();
             string shopId = "";
-            string productGroupId = "";
-            string productDeptId = "";
-            string product_Id = "";
+            string itemId = "";
+            string productId = "";
             string rowID = "";
             string delayMinute = "";
             string warningTime = "";
@@ -975,58 +974,58 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
                 if (i == 0)
                 {
-                    productGroupId = temp2ID[0];
+                    shopId = temp2ID[0];
                 }
 
                 if (i != 0)
                 {
-                    productDeptId += ",";
+                    itemId += ",";
                 }
 
-                productDeptId += temp2ID[1];
+                itemId += temp2ID[1];
             }
 
             if (pageUpdateType == "0")
             {
-                rs = getProductDataFromGroup(productDeptId);
+                rs = getProductDataFromGroup(itemId);
 
                 for (int j = 0; j < rs.Rows.Count; j++)
                 {
                     if (j != 0)
                     {
-                        product_Id += ",";
+                        productId += ",";
                     }
 
-                    product_Id += rs.Rows[j]["ProductID"].ToString();
+                    productId += rs.Rows[j]["ProductID"].ToString();
                 }
 
-                if (product_Id != "")
+                if (productId != "")
                 {
-                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = "+ productGroupId +" AND ProductID IN(" + product_Id + ");");
+                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = "+ shopId +" AND ProductID IN(" + productId + ");");
                 }
             }
             else if (pageUpdateType == "1")
             {
-                rs = getProductDataFromDept(productDeptId);
+                rs = getProductDataFromDept(itemId);
 
                 for (int j = 0; j < rs.Rows.Count; j++)
                 {
                     if (j != 0)
                     {
-                        product_Id += ",";
+                        productId += ",";
                     }
 
-                    product_Id += rs.Rows[j]["ProductID"].ToString();
+                    productId += rs.Rows[j]["ProductID"].ToString();
                 }
 
-                if (product_Id != "")
+                if (productId != "")
                 {
-                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + productGroupId + " AND ProductID IN(" + product_Id + ");");
+                    sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + shopId + " AND ProductID IN(" + productId + ");");
                 }
             }
             else
             {
-                sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + productGroupId + " AND ProductID IN(" + productDeptId + ");");
+                sql.Append("\r\n DELETE FROM kds_productsetting WHERE 1=1 AND ProductLevelID = " + shopId + " AND ProductID IN(" + itemId + ");");
             }
 
             for (int i = 0; i < tempID.Length; i++)
