@@ -189,7 +189,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         }
                     }
 
-                    btnClick(page, false);
+                    createReport(page, false);
                 }
             }
             else
@@ -317,7 +317,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
     protected void createDDListStep()
     {
         int maxKDSStep = 0;
-        int temp = 0;
+        int stepValue = 0;
         string[] kdsStepList = { "1", "2", "4", "6", "8" ,"10"};
         DataTable rsMaxKdsStep = new DataTable();
         bool isAutoStep = false;
@@ -334,9 +334,9 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
         for (int i = 0; i < ddListStep.Items.Count; i++)
         {
-            temp = Convert.ToInt32(ddListStep.Items[i].Value);
+            stepValue = Convert.ToInt32(ddListStep.Items[i].Value);
 
-            if ((maxKDSStep < temp || i == ddListStep.Items.Count - 1) && !isAutoStep)
+            if ((maxKDSStep < stepValue || i == ddListStep.Items.Count - 1) && !isAutoStep)
             {
                 isAutoStep = true;
                 ddListStep.SelectedValue = ddListStep.Items[i].Value;
@@ -484,10 +484,10 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
     protected void btnReport_Click(object sender, EventArgs e)
     {
         int page = 1;
-        btnClick(page, false);
+        createReport(page, false);
     }
 
-    protected void btnClick( int page, bool isExport)
+    protected void createReport( int page, bool isExport)
     {
         showReport.InnerHtml = "";
         string shopId = "";
@@ -569,22 +569,22 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         DataTable rsKDS = new DataTable();
         DataTable rsPrinter = new DataTable();
         DataTable rs = new DataTable();
-        string rsShopName = "";
+        string shopName = "";
 
         if (shopId != "-1")
         {
             rsShop = getProductLevelData(shopId);
-            rsShopName = rsShop.Rows[0]["ProductLevelName"].ToString();
+            shopName = rsShop.Rows[0]["ProductLevelName"].ToString();
         }
         else
         {
             if (lang == 2)
             {
-                rsShopName = "ทุกร้านค้า";
+                shopName = "ทุกร้านค้า";
             }
             else
             {
-                rsShopName = "All Shop";
+                shopName = "All Shop";
             }
         }
 
@@ -659,17 +659,17 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         if (pageUpdateType == "0")
         {
             rs = getKDSProductSettingWithGroupData(shopId, rsProduct);
-            createKDSProductSettingWithGroupTable(rsShop, rsKDS, rsPrinter, rsGroup, rs, lang, page, rsShopName, Convert.ToInt32(stepAmount), isExport);
+            createKDSProductSettingWithGroupTable(rsShop, rsKDS, rsPrinter, rsGroup, rs, lang, page, shopName, Convert.ToInt32(stepAmount), isExport);
         }
         else if (pageUpdateType == "1")
         {
             rs = getKDSProductSettingWithDeptData(shopId, rsProduct);
-            createKDSProductSettingWithDeptTable(rsShop, rsKDS, rsPrinter, rsDept, rs, lang, page, rsShopName, Convert.ToInt32(stepAmount), isExport);
+            createKDSProductSettingWithDeptTable(rsShop, rsKDS, rsPrinter, rsDept, rs, lang, page, shopName, Convert.ToInt32(stepAmount), isExport);
         }
         else
         {
             rs = getKDSProductSettingData(shopId, rsProduct);
-            createKDSProductSettingTable(rsShop, rsKDS, rsPrinter, rsProduct, rs, lang, page, rsShopName, Convert.ToInt32(stepAmount), isExport);
+            createKDSProductSettingTable(rsShop, rsKDS, rsPrinter, rsProduct, rs, lang, page, shopName, Convert.ToInt32(stepAmount), isExport);
         }
     }
 
@@ -3030,6 +3030,6 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
     protected void linkExport_Click(object sender, EventArgs e)
     {
         int page = 1;
-        btnClick(page, true);
+        createReport(page, true);
     }
 }
