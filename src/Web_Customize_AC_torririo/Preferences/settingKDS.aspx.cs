@@ -1990,11 +1990,11 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         string rowColor = "";
         int showPerPage = 150;
         int totalPage = 0;
-        int page2 = 0;
+        int pageStart = 0;
         int pageEnd = 0;
-        int limit = page * showPerPage - showPerPage;
-        int limit2 = page * showPerPage;
-        int i2 = 0;
+        int rowStart = page * showPerPage - showPerPage;
+        int rowEnd = page * showPerPage;
+        int rowIndex = 0;
         bool isMatch = false;
         DataRow[] tempRow = null;
         property.getProperty(db, conn);
@@ -2068,7 +2068,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             for (int i = 0; i < rsShop.Rows.Count; i++)
             {
-                if (i2 >= limit && i2 < limit2)
+                if (rowIndex >= rowStart && rowIndex < rowEnd)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
                     html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
@@ -2086,7 +2086,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         rowColor = "style='background-color:#ADD8E6;'";
                     }
 
-                    if (i2 >= limit && i2 < limit2)
+                    if (rowIndex >= rowStart && rowIndex < rowEnd)
                     {
                         temp = "ProductLevelID = " + rsShop.Rows[i]["ProductLevelID"].ToString();
                         temp += " AND ProductGroupID = " + rsGroup.Rows[j]["ProductGroupID"].ToString();
@@ -2246,7 +2246,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         }
                         else
                         {
-                            if (i2 >= limit && i2 < limit2)
+                            if (rowIndex >= rowStart && rowIndex < rowEnd)
                             {
                                 for (int k = 1; k <= step; k++)
                                 {
@@ -2266,7 +2266,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("</tr>");
                     }
 
-                    i2++;
+                    rowIndex++;
                 }
             }
 
@@ -2274,24 +2274,24 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             {
                 if (page % 5 != 0)
                 {
-                    page2 = 5 * (page / 5) + 1;
+                    pageStart = 5 * (page / 5) + 1;
                     pageEnd = 5 * (page / 5) + 5;
                 }
                 else
                 {
-                    page2 = page - 5 + 1;
+                    pageStart = page - 5 + 1;
                     pageEnd = page;
                 }
                 html.Append("<tr><td align='right' colspan='" + (7 + step) + "'>");
                 for (int i = 1; i <= totalPage; i++)
                 {
-                    if (i > 5 && i == page2)
+                    if (i > 5 && i == pageStart)
                     {
                         html.Append("<a href='settingKDS.aspx?page=" + 1 + "' onClick='submitForm();'>first </a>");
-                        html.Append("<a href='settingKDS.aspx?page=" + (page2 - 1) + "' onClick='submitForm();'>... </a>");
+                        html.Append("<a href='settingKDS.aspx?page=" + (pageStart - 1) + "' onClick='submitForm();'>... </a>");
                     }
 
-                    if (i >= page2 && i <= pageEnd)
+                    if (i >= pageStart && i <= pageEnd)
                     {
                         if (i != page)
                         {
@@ -2337,11 +2337,11 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         string rowColor = "";
         int showPerPage = 150;
         int totalPage = 0;
-        int page2 = 0;
+        int pageStart = 0;
         int pageEnd = 0;
-        int limit = page * showPerPage - showPerPage;
-        int limit2 = page * showPerPage;
-        int i2 = 0;
+        int rowStart = page * showPerPage - showPerPage;
+        int rowEnd = page * showPerPage;
+        int rowIndex = 0;
         bool isMatch = false;
         DataRow[] tempRow = null;
         property.getProperty(db, conn);
@@ -2415,7 +2415,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             for (int i = 0; i < rsShop.Rows.Count; i++)
             {
-                if (i2 >= limit && i2 < limit2)
+                if (rowIndex >= rowStart && rowIndex < rowEnd)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
                     html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
@@ -2433,7 +2433,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         rowColor = "style='background-color:#ADD8E6;'";
                     }
 
-                    if (i2 >= limit && i2 < limit2)
+                    if (rowIndex >= rowStart && rowIndex < rowEnd)
                     {
                         temp = "ProductLevelID = " + rsShop.Rows[i]["ProductLevelID"].ToString();
                         temp += " AND ProductDeptID = " + rsDept.Rows[j]["ProductDeptID"].ToString();
@@ -2593,7 +2593,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         }
                         else
                         {
-                            if (i2 >= limit && i2 < limit2)
+                            if (rowIndex >= rowStart && rowIndex < rowEnd)
                             {
                                 for (int k = 1; k <= step; k++)
                                 {
@@ -2613,7 +2613,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("</tr>");
                     }
 
-                    i2++;
+                    rowIndex++;
                 }
             }
 
@@ -2621,24 +2621,24 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             {
                 if (page % 5 != 0)
                 {
-                    page2 = 5 * (page / 5) + 1;
+                    pageStart = 5 * (page / 5) + 1;
                     pageEnd = 5 * (page / 5) + 5;
                 }
                 else
                 {
-                    page2 = page - 5 + 1;
+                    pageStart = page - 5 + 1;
                     pageEnd = page;
                 }
                 html.Append("<tr><td align='right' colspan='" + (7 + step) + "'>");
                 for (int i = 1; i <= totalPage; i++)
                 {
-                    if (i > 5 && i == page2)
+                    if (i > 5 && i == pageStart)
                     {
                         html.Append("<a href='settingKDS.aspx?page=" + 1 + "' onClick='submitForm();'>first </a>");
-                        html.Append("<a href='settingKDS.aspx?page=" + (page2 - 1) + "' onClick='submitForm();'>... </a>");
+                        html.Append("<a href='settingKDS.aspx?page=" + (pageStart - 1) + "' onClick='submitForm();'>... </a>");
                     }
 
-                    if (i >= page2 && i <= pageEnd)
+                    if (i >= pageStart && i <= pageEnd)
                     {
                         if (i != page)
                         {
@@ -2684,11 +2684,11 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         string rowColor = "";
         int showPerPage = 150;
         int totalPage = 0;
-        int page2 = 0;
+        int pageStart = 0;
         int pageEnd = 0;
-        int limit = page * showPerPage - showPerPage;
-        int limit2 = page * showPerPage;
-        int i2 = 0;
+        int rowStart = page * showPerPage - showPerPage;
+        int rowEnd = page * showPerPage;
+        int rowIndex = 0;
         bool isMatch = false;
         DataRow[] tempRow = null;
         property.getProperty(db, conn);
@@ -2762,7 +2762,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             for (int i = 0; i < rsShop.Rows.Count; i++)
             {
-                if (i2 >= limit && i2 < limit2)
+                if (rowIndex >= rowStart && rowIndex < rowEnd)
                 {
                     html.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
                     html.Append("<td colspan='" + (7 + step) + "' align='left'>Shop : " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelCode"].ToString()) + " " + HttpUtility.HtmlEncode(rsShop.Rows[i]["ProductLevelName"].ToString()) + "</td>");
@@ -2780,7 +2780,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         rowColor = "style='background-color:#ADD8E6;'";
                     }
 
-                    if (i2 >= limit && i2 < limit2)
+                    if (rowIndex >= rowStart && rowIndex < rowEnd)
                     {
                         temp = "ProductLevelID = " + rsShop.Rows[i]["ProductLevelID"].ToString();
                         temp += " AND ProductID = " + rsProduct.Rows[j]["ProductID"].ToString();
@@ -2943,7 +2943,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         }
                         else
                         {
-                            if (i2 >= limit && i2 < limit2)
+                            if (rowIndex >= rowStart && rowIndex < rowEnd)
                             {
                                 for (int k = 1; k <= step; k++)
                                 {
@@ -2963,7 +2963,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
                         html.Append("</tr>");
                     }
 
-                    i2++;
+                    rowIndex++;
                 }
             }
 
@@ -2971,24 +2971,24 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             {
                 if (page % 5 != 0)
                 {
-                    page2 = 5 * (page / 5) + 1;
+                    pageStart = 5 * (page / 5) + 1;
                     pageEnd = 5 * (page / 5) + 5;
                 }
                 else
                 {
-                    page2 = page - 5 + 1;
+                    pageStart = page - 5 + 1;
                     pageEnd = page;
                 }
                 html.Append("<tr><td align='right' colspan='" + (7 + step) + "'>");
                 for (int i = 1; i <= totalPage; i++)
                 {
-                    if (i > 5 && i == page2)
+                    if (i > 5 && i == pageStart)
                     {
                         html.Append("<a href='settingKDS.aspx?page=" + 1 + "' onClick='submitForm();'>first </a>");
-                        html.Append("<a href='settingKDS.aspx?page=" + (page2 - 1) + "' onClick='submitForm();'>... </a>");
+                        html.Append("<a href='settingKDS.aspx?page=" + (pageStart - 1) + "' onClick='submitForm();'>... </a>");
                     }
 
-                    if (i >= page2 && i <= pageEnd)
+                    if (i >= pageStart && i <= pageEnd)
                     {
                         if (i != page)
                         {
