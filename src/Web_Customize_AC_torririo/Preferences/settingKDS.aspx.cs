@@ -1727,90 +1727,72 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
     {
         String sql = "SELECT * FROM productlevel WHERE deleted=0";
 
-        DataTable rs = new DataTable();
-
         if (shopId != "-1" && shopId != "")
         {
             sql = sql + "\r\n AND ProductLevelID IN(" + shopId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductGroupData(String groupId)
     {
         String sql = "SELECT * FROM productgroup WHERE deleted=0";
 
-        DataTable rs = new DataTable();
-
         if (groupId != "-1" && groupId != "")
         {
             sql = sql + "\r\n AND ProductGroupID IN(" + groupId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductDeptData(String deptId)
     {
         String sql = "SELECT * FROM productdept WHERE deleted = 0";
 
-        DataTable rs = new DataTable();
-
         if (deptId != "-1" && deptId != "")
         {
             sql = sql + "\r\n AND ProductDeptID IN(" + deptId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductDeptDataFromGroup(String groupId)
     {
         String sql = "SELECT * FROM productdept WHERE deleted = 0";
 
-        DataTable rs = new DataTable();
-
         if (groupId != "")
         {
             sql = sql + "\r\n AND ProductGroupID IN(" + groupId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductData(String productId)
     {
         String sql = "SELECT * FROM products WHERE deleted = 0";
 
-        DataTable rs = new DataTable();
-
         if (productId != "-1" && productId != "")
         {
             sql = sql + "\r\n AND ProductID IN(" + productId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductDataFromDept(String deptId)
     {
         String sql = "SELECT * FROM products WHERE deleted = 0";
 
-        DataTable rs = new DataTable();
-
         if (deptId != "")
         {
             sql = sql + "\r\n AND ProductDeptID IN(" + deptId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getProductDataFromGroup(String groupId)
@@ -1820,44 +1802,32 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         sql += "\r\n JOIN productdept AS pd ON(p.ProductDeptID=pd.ProductDeptID)";
         sql += "\r\n WHERE p.deleted=0";
 
-        DataTable rs = new DataTable();
-
         if (groupId != "")
         {
             sql = sql + "\r\n AND pd.ProductGroupID IN(" + groupId + ")";
         }
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getPrinterData()
     {
         String sql = "SELECT * FROM printers WHERE Deleted = 0 AND PrinterID > 0 OR PrinterID = -1";
 
-        DataTable rs = new DataTable();
-
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getKDSData()
     {
         String sql = "SELECT DISTINCT KDSID,ComputerName FROM computername WHERE Deleted = 0 AND ComputerType = 3";
 
-        DataTable rs = new DataTable();
-
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
     protected DataTable getMaxKDSStepData()
     {
         String sql = "SELECT CASE WHEN MAX(KDSStep) IS NULL THEN 0 ELSE MAX(KDSStep) END AS MaxKDSStep FROM kds_productsetting AS kds WHERE 1=1 AND KDSStep NOT IN(99,100)";
 
-        DataTable rs = new DataTable();
-
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getKDSProductSettingData(String shopId, DataTable rsProduct)
@@ -1865,7 +1835,6 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         String sql = "";
         String productIDList = "";
         int j = 0;
-        DataTable rs = new DataTable();
 
         sql = "SELECT *";
         sql += "\r\n FROM kds_productsetting AS kds";
@@ -1894,15 +1863,13 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
         sql += "\r\n ORDER BY kds.ProductLevelID,kds.ProductID,kds.KDSStep";
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
     protected DataTable getKDSProductSettingWithGroupData(String shopId, DataTable rsProduct)
     {
         String sql = "";
         String productIDList = "";
         int j = 0;
-        DataTable rs = new DataTable();
 
         sql = "SELECT kds.*,p.ProductDeptID,pd.ProductGroupID";
         sql += "\r\n FROM kds_productsetting AS kds";
@@ -1933,8 +1900,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         sql += "\r\n GROUP BY kds.ProductLevelID,pd.ProductGroupID,kds.KDSStep";
         sql += "\r\n ORDER BY kds.ProductLevelID,pd.ProductGroupID,p.ProductDeptID,kds.ProductID,kds.KDSStep";
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected DataTable getKDSProductSettingWithDeptData(String shopId, DataTable rsProduct)
@@ -1942,7 +1908,6 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         String sql = "";
         String productIDList = "";
         int j = 0;
-        DataTable rs = new DataTable();
 
         sql = "SELECT kds.*,p.ProductDeptID,pd.ProductGroupID";
         sql += "\r\n FROM kds_productsetting AS kds";
@@ -1973,8 +1938,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         sql += "\r\n GROUP BY kds.ProductLevelID,pd.ProductGroupID,p.ProductDeptID,kds.KDSStep";
         sql += "\r\n ORDER BY kds.ProductLevelID,pd.ProductGroupID,p.ProductDeptID,kds.ProductID,kds.KDSStep";
 
-        rs = db.List(sql, conn);
-        return rs;
+        return db.List(sql, conn);
     }
 
     protected StringBuilder genKDSProductSettingWithGroupTable(DataTable rsShop, DataTable rsKDS, DataTable rsPrinter, DataTable rsGroup, DataTable rs, int lang, int page, string shopName, int step)
