@@ -116,7 +116,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
                     if (Session["productGroupID"].ToString() != "")
                     {
-                        if (productGroupList[0].ToString() == "-1")
+                        if (productGroupList[0] == "-1")
                         {
                             //Select All ProductGroup
                             for (int i = 0; i < chkListGroup.Items.Count; i++)
@@ -141,7 +141,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
                     if (Session["productDeptID"].ToString() != "")
                     {
-                        if (productDeptList[0].ToString() == "-1")
+                        if (productDeptList[0] == "-1")
                         {
                             //Select All ProductDept
                             for (int i = 0; i < chkListCategory.Items.Count; i++)
@@ -166,7 +166,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
 
                     if (Session["productID"].ToString() != "")
                     {
-                        if (productList[0].ToString() == "-1")
+                        if (productList[0] == "-1")
                         {
                             //Select All Product
                             for (int i = 0; i < chkListProduct.Items.Count; i++)
@@ -430,7 +430,6 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         {
             Session["ListAllDept"] = deptCode;
             chkListProduct.Items.Clear();
-            chkListProduct.Items.Clear();
         }
     }
 
@@ -499,11 +498,11 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
         int lang = Convert.ToInt32(Session["LangID"]);
 
         shopId = ddListShop.SelectedValue;
-        Session["shopID"] = shopId.ToString();
+        Session["shopID"] = shopId;
 
         //**Step
         stepAmount = ddListStep.SelectedValue;
-        Session["stepAmount"] = stepAmount.ToString();
+        Session["stepAmount"] = stepAmount;
 
         //**Product Group
         int j = 0;
@@ -522,7 +521,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
         }
 
-        Session["productGroupID"] = groupId.ToString();
+        Session["productGroupID"] = groupId;
 
         //**Product Dept
         j = 0;
@@ -541,7 +540,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
         }
 
-        Session["productDeptID"] = deptId.ToString();
+        Session["productDeptID"] = deptId;
 
         //**Product
         j = 0;
@@ -560,7 +559,7 @@ public partial class Preferences_settingKDS : System.Web.UI.Page
             }
         }
 
-        Session["productID"] = productId.ToString();
+        Session["productID"] = productId;
 
         DataTable rsShop = new DataTable();
         DataTable rsGroup = new DataTable();
